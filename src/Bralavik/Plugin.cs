@@ -1,0 +1,19 @@
+using System.Reflection;
+using BepInEx;
+using HarmonyLib;
+
+namespace exploration
+{
+    [BepInPlugin(pluginGuid, pluginName, pluginVersion)]
+    public class Plugin : BaseUnityPlugin
+    {
+        public const string pluginGuid = "com.shipwright.ageofexploration";
+        public const string pluginName = "Age of Exploration";
+        public const string pluginVersion = "0.2.3";
+
+        private void Awake()
+        {
+            var harmony = Harmony.CreateAndPatchAll(Assembly.GetExecutingAssembly(), pluginGuid);
+        }
+    }
+}
