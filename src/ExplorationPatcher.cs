@@ -14,7 +14,7 @@ namespace exploration
         /// </summary>
 		void Awake()
 		{
-			Harmony.CreateAndPatchAll(Assembly.GetExecutingAssembly(), pluginGuid);
+			new Harmony(pluginGuid).PatchAll(Assembly.GetExecutingAssembly());
 		}
 
 		public const string pluginGuid = "com.winter.ageofexploration";

@@ -59,7 +59,6 @@ namespace exploration
 			}
 		}
 
-		[HarmonyPatch(typeof(FloatingOriginManager))]
 		public static class FloatingOriginManagerPatches
 		{
 			[HarmonyPrefix]

@@ -9,7 +9,6 @@ namespace exploration
     {
 		public static int index = -1;
 
-		[HarmonyPatch(typeof(GPButtonSteeringWheel))]
 		public static class GPButtonSteeringWheelPatches
 		{
 			[HarmonyPrefix]
@@ -47,7 +46,6 @@ namespace exploration
 			}
 		}
 
-		[HarmonyPatch(typeof(ShipyardPartsInstaller))]
 		public static class ShipyardPartsInstallerPatches
 		{
 			[HarmonyPrefix]
@@ -113,7 +111,6 @@ namespace exploration
 			}
 		}
 
-		[HarmonyPatch(typeof(Shipyard))]
 		public static class ShipyardPatches
 		{
 			[HarmonyPostfix]

@@ -4,7 +4,6 @@ using HarmonyLib;
 
 namespace exploration
 {
-    [BepInPlugin(pluginGuid, pluginName, pluginVersion)]
     public class Plugin : BaseUnityPlugin
     {
         public const string pluginGuid = "com.shipwright.ageofexploration";
@@ -13,7 +12,7 @@ namespace exploration
 
         private void Awake()
         {
-            var harmony = Harmony.CreateAndPatchAll(Assembly.GetExecutingAssembly(), pluginGuid);
+            new Harmony(pluginGuid).PatchAll(Assembly.GetExecutingAssembly());
         }
     }
 }
