@@ -34,6 +34,7 @@ namespace exploration
 				santaAsset = (assetBundle1.LoadAsset(path1) as GameObject);
 				string path2 = "Assets/Exploration/BOAT ASTURIAS (227).prefab";
 				asturiasAsset = (assetBundle1.LoadAsset(path2) as GameObject);
+				assetBundle1.Unload(false);
 				aoeInstalled = true;
 			}
 		}

@@ -232,10 +232,18 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         readonly Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
+        static readonly HashSet<string> loaded = new HashSet<string>();
+        string path;
 
+        // A bundle that is loaded already can't be loaded again until it is unloaded: null is returned.
         public static AssetBundle LoadFromFile(string path)
         {
-            var bundle = new AssetBundle();
+            if (!loaded.Add(path))
+            {
+                Debug.LogError("AssetBundle " + path + " is loaded already");
+                return null;
+            }
+            var bundle = new AssetBundle { path = path };
             var shader = new Shader("Standard");
             var links = new List<Action>();
             foreach (string[] line in File.ReadAllLines(path).Where(l => l != "" && !l.StartsWith("#")).Select(l => l.Split('\t')))
@@ -265,6 +273,9 @@ namespace UnityEngine
 
         // By asset path: "Assets/Exploration/BOAT X.prefab" is the bundle's top object "BOAT X".
         public Object LoadAsset(string name) => objects.GetValueOrDefault(System.IO.Path.GetFileNameWithoutExtension(name));
+
+        // Assets loaded from the bundle stay usable.
+        public void Unload(bool unloadAllLoadedObjects) => loaded.Remove(path);
     }
 
     public static class Debug

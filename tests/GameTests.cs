@@ -96,7 +96,9 @@ public class GameTests
         if (ship == "BOAT CUTTER") GameObject.Find("BOAT SANTA MARIA (222)(Clone)").name = ship;
         Mast mast = GameObject.Find(ship).GetComponentsInChildren<Mast>()[0];
         // A sail with the art's own shader, as the bundle's objects have before the mod swaps it.
-        var art = (GameObject)AssetBundle.LoadFromFile(World.BundlePath).LoadAsset("BOAT SANTA MARIA (222)");
+        var bundle = AssetBundle.LoadFromFile(World.BundlePath);
+        var art = (GameObject)bundle.LoadAsset("BOAT SANTA MARIA (222)");
+        bundle.Unload(false);
         GameObject sail = GameObject.Instantiate(art.transform.Find("hull").gameObject, null);
         typeof(Mast).GetMethod(attach).Invoke(mast, new object[] { sail });
         Assert.Equal(fixedShaders, sail.GetComponent<Renderer>().materials[0].shader == Shader.Find("Standard"));

@@ -26,6 +26,7 @@ public class StartTests
     [Fact]
     public void WorldStartSpawnsBothShips()
     {
+        World.Start(); // a world started before in the same session, as before a return to the menu
         string log = World.Start();
         Assert.Contains("[Age of Exploration] Santa Maria loaded", log);
         Assert.Contains("[Age of Exploration] Asturias loaded", log);

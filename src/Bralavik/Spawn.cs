@@ -123,6 +123,7 @@ namespace exploration
             AssetBundle ship_assets = AssetBundle.LoadFromFile(Path.Combine(directory, "exploration"));
             santaAsset = ship_assets.LoadAsset("Assets/Exploration/BOAT SANTA MARIA (222).prefab") as GameObject;
             asturiasAsset = ship_assets.LoadAsset("Assets/Exploration/BOAT ASTURIAS (227).prefab") as GameObject;
+            ship_assets.Unload(false);
             aoeInstalled = true;
         }
 
