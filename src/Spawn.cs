@@ -57,30 +57,30 @@ namespace exploration
 
                         Transform importedActualBoat = asturias.GetComponent<BoatRefs>().boatModel;
 
-                        BoatEmbarkCollider mastEmbark = importedActualBoat.transform.Find("embark (player)").gameObject.GetComponent<BoatEmbarkCollider>();
+                        BoatEmbarkCollider embarkCol = importedActualBoat.Find("embark (player)").gameObject.GetComponent<BoatEmbarkCollider>();
 
                         GPButtonCustomDoor gunport1 = asturias.transform.Find("boat asturias/structure_container/TRIM/gunport (1)").gameObject.AddComponent<GPButtonCustomDoor>();
                         gunport1.angle = 135f;
                         gunport1.importedActualBoat = importedActualBoat;
-                        gunport1.embarkCol = mastEmbark;
+                        gunport1.embarkCol = embarkCol;
                         gunport1.Setup();
 
                         GPButtonCustomDoor gunport2 = asturias.transform.Find("boat asturias/structure_container/TRIM/gunport (2)").gameObject.AddComponent<GPButtonCustomDoor>();
                         gunport2.angle = 135f;
                         gunport2.importedActualBoat = importedActualBoat;
-                        gunport2.embarkCol = mastEmbark;
+                        gunport2.embarkCol = embarkCol;
                         gunport2.Setup();
 
                         GPButtonCustomDoor door1 = asturias.transform.Find("boat asturias/structure_container/TRIM/door (1)").gameObject.AddComponent<GPButtonCustomDoor>();
                         door1.angle = 120f;
                         door1.importedActualBoat = importedActualBoat;
-                        door1.embarkCol = mastEmbark;
+                        door1.embarkCol = embarkCol;
                         door1.Setup();
 
                         GPButtonCustomDoor door2 = asturias.transform.Find("boat asturias/structure_container/TRIM/door (2)").gameObject.AddComponent<GPButtonCustomDoor>();
                         door2.angle = 120f;
                         door2.importedActualBoat = importedActualBoat;
-                        door2.embarkCol = mastEmbark;
+                        door2.embarkCol = embarkCol;
                         door2.Setup();
 
                         Transform mooringFrontAsturias = GameObject.Find("island 19 M (Eastwind)/dock_mooring M (5)").transform;
@@ -112,7 +112,7 @@ namespace exploration
             string directory = Path.GetDirectoryName(path);
             if (File.Exists(Path.Combine(directory, "explorationbridge.dll")))
             {
-                Assembly deux = Assembly.LoadFrom(Path.Combine(directory, "explorationbridge.dll"));
+                Assembly.LoadFrom(Path.Combine(directory, "explorationbridge.dll"));
             }
             if (!File.Exists(Path.Combine(directory, "exploration")))
             {
