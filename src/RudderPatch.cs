@@ -7,9 +7,6 @@ namespace exploration
     class RudderPatch
     {
         public static int index = -1;
-        public RudderPatch()
-        {
-        }
         [HarmonyPatch(typeof(GPButtonSteeringWheel))]
         public static class GPButtonSteeringWheelPatches
         {
@@ -17,29 +14,29 @@ namespace exploration
             [HarmonyPatch("RudderToWheelAngle")]
             public static bool RudderToWheelAnglePatch(GPButtonSteeringWheel __instance, Rudder ___rudder, ref float __result)
             {
-                if (__instance.name == "whipstaff" && (__instance.attachedRudder).connectedBody.name == "BOAT ASTURIAS (227)(Clone)")
+                if (__instance.name == "whipstaff" && __instance.attachedRudder.connectedBody.name == "BOAT ASTURIAS (227)(Clone)")
                 {
-                    float meshAngle = Mathf.Abs(___rudder.currentAngle);
+                    float rudderAngle = Mathf.Abs(___rudder.currentAngle);
                     bool negativeAngle = ___rudder.currentAngle < 0;
-                    if (meshAngle > 30) meshAngle = 30;
+                    if (rudderAngle > 30) rudderAngle = 30;
                     float wheelAngle = 0;
-                    float whipYAxis = 0;
-                    if (meshAngle <= 10)
+                    float whipZ = 0;
+                    if (rudderAngle <= 10)
                     {
-                        wheelAngle = Mathf.Lerp(0, 20, meshAngle / 10) * (negativeAngle ? -1 : 1);
-                        whipYAxis = Mathf.Lerp(4.03f, 4.01f, meshAngle / 10);
+                        wheelAngle = Mathf.Lerp(0, 20, rudderAngle / 10) * (negativeAngle ? -1 : 1);
+                        whipZ = Mathf.Lerp(4.03f, 4.01f, rudderAngle / 10);
                     }
-                    else if (meshAngle <= 20)
+                    else if (rudderAngle <= 20)
                     {
-                        wheelAngle = Mathf.Lerp(20, 40, (meshAngle - 10) / 10) * (negativeAngle ? -1 : 1);
-                        whipYAxis = Mathf.Lerp(4.01f, 3.56f, (meshAngle - 10) / 10);
+                        wheelAngle = Mathf.Lerp(20, 40, (rudderAngle - 10) / 10) * (negativeAngle ? -1 : 1);
+                        whipZ = Mathf.Lerp(4.01f, 3.56f, (rudderAngle - 10) / 10);
                     }
-                    else if (meshAngle <= 30)
+                    else if (rudderAngle <= 30)
                     {
-                        wheelAngle = Mathf.Lerp(40, 67.5f, (meshAngle - 20) / 10) * (negativeAngle ? -1 : 1);
-                        whipYAxis = Mathf.Lerp(3.56f, 3f, (meshAngle - 20) / 10);
+                        wheelAngle = Mathf.Lerp(40, 67.5f, (rudderAngle - 20) / 10) * (negativeAngle ? -1 : 1);
+                        whipZ = Mathf.Lerp(3.56f, 3f, (rudderAngle - 20) / 10);
                     }
-                    __instance.gameObject.transform.localPosition = new Vector3(-7.399f, 0, whipYAxis);
+                    __instance.transform.localPosition = new Vector3(-7.399f, 0, whipZ);
                     __result = wheelAngle;
                     return false;
                 }
@@ -58,11 +55,11 @@ namespace exploration
                 GPButtonSteeringWheel wheel = go.GetComponentInChildren<GPButtonSteeringWheel>(true);
                 if (wheel)
                 {
-                    Transform rudder = wheel.attachedRudder.gameObject.GetComponent<Rudder>().rudderGraphicsFix;
-                    if (rudder)
+                    Transform graphicsFix = wheel.attachedRudder.gameObject.GetComponent<Rudder>().rudderGraphicsFix;
+                    if (graphicsFix)
                     {
                         Debug.Log("Disabing rudder connected to: " + wheel.gameObject.name);
-                        rudder.gameObject.SetActive(false);
+                        graphicsFix.gameObject.SetActive(false);
                     }
                 }
                 RudderPatch.index = partIndex;
@@ -77,11 +74,11 @@ namespace exploration
                 GPButtonSteeringWheel wheel = go.GetComponentInChildren<GPButtonSteeringWheel>(true);
                 if (wheel)
                 {
-                    Transform rudder = wheel.attachedRudder.gameObject.GetComponent<Rudder>().rudderGraphicsFix;
-                    if (rudder)
+                    Transform graphicsFix = wheel.attachedRudder.gameObject.GetComponent<Rudder>().rudderGraphicsFix;
+                    if (graphicsFix)
                     {
                         Debug.Log("Enabling rudder connected to: " + wheel.gameObject.name);
-                        rudder.gameObject.SetActive(true);
+                        graphicsFix.gameObject.SetActive(true);
                     }
                 }
             }
@@ -100,10 +97,10 @@ namespace exploration
                         GPButtonSteeringWheel wheel = go.GetComponentInChildren<GPButtonSteeringWheel>(true);
                         if (wheel)
                         {
-                            Transform rudder = wheel.attachedRudder.gameObject.GetComponent<Rudder>().rudderGraphicsFix;
-                            if (rudder)
+                            Transform graphicsFix = wheel.attachedRudder.gameObject.GetComponent<Rudder>().rudderGraphicsFix;
+                            if (graphicsFix)
                             {
-                                rudder.gameObject.SetActive(i == orderedOption);
+                                graphicsFix.gameObject.SetActive(i == orderedOption);
                             }
                         }
                     }
