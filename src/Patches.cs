@@ -29,12 +29,10 @@ namespace exploration
 			}
 			else
 			{
-				AssetBundle assetBundle1 = AssetBundle.LoadFromFile(Path.Combine(aoeDirectory, "exploration"));
-				string path1 = "Assets/Exploration/BOAT SANTA MARIA (222).prefab";
-				santaAsset = (assetBundle1.LoadAsset(path1) as GameObject);
-				string path2 = "Assets/Exploration/BOAT ASTURIAS (227).prefab";
-				asturiasAsset = (assetBundle1.LoadAsset(path2) as GameObject);
-				assetBundle1.Unload(false);
+				AssetBundle assetBundle = AssetBundle.LoadFromFile(Path.Combine(aoeDirectory, "exploration"));
+				santaAsset = assetBundle.LoadAsset("Assets/Exploration/BOAT SANTA MARIA (222).prefab") as GameObject;
+				asturiasAsset = assetBundle.LoadAsset("Assets/Exploration/BOAT ASTURIAS (227).prefab") as GameObject;
+				assetBundle.Unload(false);
 				aoeInstalled = true;
 			}
 		}
@@ -47,11 +45,9 @@ namespace exploration
 			{
 				foreach (Material material in renderer.materials)
 				{
-					bool hasShader = !(material == null) && !(material.shader == null);
-					if (hasShader)
+					if (material != null && material.shader != null)
 					{
-						bool notGlass = material.name != "glass (Instance)";
-						if (notGlass)
+						if (material.name != "glass (Instance)")
 						{
 							material.shader = Shader.Find(material.shader.name);
 						}
@@ -89,7 +85,7 @@ namespace exploration
 						}
 						catch (Exception arg)
 						{
-							Debug.LogError(string.Format("[Age of Exploration] Could not load Santa Maria due to exception:\n{0}", (arg)));
+							Debug.LogError(string.Format("[Age of Exploration] Could not load Santa Maria due to exception:\n{0}", arg));
 						}
 					}
 
@@ -134,7 +130,7 @@ namespace exploration
 						}
 						catch (Exception arg)
 						{
-							Debug.LogError(string.Format("[Age of Exploration] Could not load Asturias due to exception:\n{0}", (arg)));
+							Debug.LogError(string.Format("[Age of Exploration] Could not load Asturias due to exception:\n{0}", arg));
 						}
 					}
 				}
@@ -142,11 +138,11 @@ namespace exploration
 		}
 
 		[HarmonyPatch(typeof(Mast))]
-		public static class SaveLoadManagerPatches
+		public static class MastPatches
 		{
 			[HarmonyPostfix]
 			[HarmonyPatch("AttachSailToMast")]
-			public static void LoadGamePatch(Mast __instance)
+			public static void AttachSailToMastPatch(Mast __instance)
 			{
 				if (__instance.shipRigidbody.name == "BOAT SANTA MARIA (222)(Clone)" || __instance.shipRigidbody.name == "BOAT ASTURIAS (227)(Clone)")
 				{
